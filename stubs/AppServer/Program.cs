@@ -13,7 +13,7 @@ namespace AppServer
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerService : IAppServerService
     {
-        public static readonly string[] Providers = { "dspProgramas", "dspUsuarios" };
+        private static readonly string[] Providers = { "dspProgramas", "dspUsuarios" };
         /// <summary>Every call received, as printed, for tests to read.</summary>
         public static readonly List<string> Calls = new List<string>();
         private bool loggedIn;
@@ -33,7 +33,7 @@ namespace AppServer
             Thread.Sleep(Timeout.Infinite);
         }
 
-        public static string Text(params object[] values)
+        private static string Text(params object[] values)
         {
             return "{" + string.Join(",", values.Select(v => v is object[] a ? Text(a) : v is string ? "\"" + v + "\"" : Convert.ToString(v))) + "}";
         }
