@@ -32,6 +32,12 @@ namespace KNmGafilBD.Tests
             host.Close();
         }
 
+        private void RestartHost()
+        {
+            host.Close();
+            host = AppServerService.Start(port);
+        }
+
         private void Login(string user = "ana")
         {
             object dataOut;
@@ -49,6 +55,7 @@ namespace KNmGafilBD.Tests
             Assert.Equal(1, server.ProgramLogin(new object[] { "", "clave" }, out dataOut, out error));
             Assert.Equal("Usuario no informado", error);
         }
+
         [Fact]
         public void ReadsThroughIAppServer()
         {
@@ -149,21 +156,18 @@ namespace KNmGafilBD.Tests
         public void LostConnectionReconnectsAndReplaysLoginWhereTheCodeSaysSo()
         {
             Login("rosa");
-            host.Close();
-            host = AppServerService.Start(port);
+            RestartHost();
             int recsOut;
             object parameters = "";
             object ownerData = "";
             Assert.Equal("{\"dspProgramas\",\"select 1\",{\"\"}}", server.AS_GetRecords("dspProgramas", 1, out recsOut, 0, "select 1", ref parameters, ref ownerData));
             Assert.Equal(2, AppServerService.Calls.Count(c => c == "ProgramLogin {\"rosa\"}"));
-            host.Close();
-            host = AppServerService.Start(port);
+            RestartHost();
             object dataOut;
             string error;
             Assert.Equal(1, server.EjecutarSQL(new object[] { "commit" }, out dataOut, out error));
             Assert.Equal(3, AppServerService.Calls.Count(c => c == "ProgramLogin {\"rosa\"}"));
-            host.Close();
-            host = AppServerService.Start(port);
+            RestartHost();
             Assert.Throws<COMException>(() => server.Generic(new object[] { "a" }, out dataOut));
             Assert.Throws<COMException>(() => server.AS_Execute("dspProgramas", "commit", ref parameters, ref ownerData));
         }
