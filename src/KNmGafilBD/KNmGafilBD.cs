@@ -90,16 +90,13 @@ namespace KNmGafilBD
                 else
                     return data_out;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exTimeOut)
             {
-                // A timeout is handled like a dropped connection here. Most other methods instead
-                // report the inactivity message without retrying.
+                // The server may already have applied the delta when the call times out, so the
+                // channel is rebuilt but the delta is not sent again: the inactivity message is
+                // reported, as in most other methods.
                 InicializaServer();
-                data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data_out == null)
-                    return System.DBNull.Value;
-                else
-                    return data_out;
+                throw new System.Runtime.InteropServices.COMException(exTimeOut.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -324,9 +321,8 @@ namespace KNmGafilBD
         {
             Set_Appserver(g_valueA, g_valueB);
             int n;
-            // If the channel fails again during this login, ProgramLogin returns 0 instead of
-            // throwing. The retry that follows then runs on the new channel without a confirmed
-            // login.
+            // If the channel fails again during this login, ProgramLogin returns 1 with the
+            // failure's text, which is raised below.
             n = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (n == 1)
             {
@@ -340,10 +336,12 @@ namespace KNmGafilBD
         public void Set_Appserver(string valueA, string valueB)
         {
             // The address values are kept for InicializaServer, which calls this again to build a
-            // fresh channel. Calling this replaces the channel and does not close the old one.
+            // fresh channel. Calling this replaces the channel and then aborts the old one.
             g_valueA = valueA;
             g_valueB = valueB;
+            IAppServerService old = com;
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            if (old != null) ((IClientChannel)old).Abort();
 
         }
 
@@ -372,18 +370,17 @@ namespace KNmGafilBD
             }
             catch (System.ServiceModel.CommunicationException exComunica)
             {
-                // Communication and timeout failures return 0 with the message in p_txtError
-                // instead of throwing. InicializaServer only treats 1 as an error, so it does not
-                // stop here.
+                // Communication and timeout failures return 1, a failed login, with the message
+                // in p_txtError instead of throwing, so InicializaServer stops here.
                 p_data_out = 0;
                 p_txtError = exComunica.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException exTimeOut)
             {
                 p_data_out = 0;
                 p_txtError = exTimeOut.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -572,8 +569,10 @@ namespace KNmGafilBD
 
         /// <summary>
         /// Like AS_ApplyUpdates, this method reconnects, logs in again and repeats the statement
-        /// once after a dropped connection or a timeout. Inside those catches the cast and the call
-        /// are outside any try, so their exceptions are not converted.
+        /// once after a dropped connection. After a timeout it reconnects but does not repeat the
+        /// statement, which the server may already have run, and reports the inactivity message.
+        /// Inside those catches the cast and the call are outside any try, so their exceptions are
+        /// not converted.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -599,14 +598,10 @@ namespace KNmGafilBD
                 pDataOUT = JpDataOUT;
                 return li;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exTimeOut)
             {
                 InicializaServer();
-                object[] JpDataIN = (object[])pDataIN;
-                object[] JpDataOUT;
-                int li = com.EjecutarSQL(JpDataIN, out JpDataOUT, out pStError);
-                pDataOUT = JpDataOUT;
-                return li;
+                throw new System.Runtime.InteropServices.COMException(exTimeOut.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

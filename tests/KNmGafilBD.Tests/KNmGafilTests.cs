@@ -165,8 +165,14 @@ namespace KNmGafilBD.Tests
             RestartHost();
             object dataOut;
             string error;
-            Assert.Equal(1, server.EjecutarSQL(new object[] { "commit" }, out dataOut, out error));
+            // A timed-out statement may already have run: it is reported, not sent again.
+            COMException timeout = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "commit" }, out dataOut, out error));
+            Assert.StartsWith("System.TimeoutException", timeout.Message);
             Assert.Equal(3, AppServerService.Calls.Count(c => c == "ProgramLogin {\"rosa\"}"));
+            Assert.Equal(1, server.EjecutarSQL(new object[] { "commit" }, out dataOut, out error));
+            RestartHost();
+            int errorCount;
+            Assert.Throws<COMException>(() => server.AS_ApplyUpdates("dspProgramas", "delta", 0, out errorCount, ref ownerData));
             RestartHost();
             Assert.Throws<COMException>(() => server.Generic(new object[] { "a" }, out dataOut));
             Assert.Throws<COMException>(() => server.AS_Execute("dspProgramas", "commit", ref parameters, ref ownerData));
