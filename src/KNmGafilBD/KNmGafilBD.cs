@@ -16,7 +16,7 @@ namespace KNmGafilBD
         /// Set_Appserver must be called before ProgramLogin, and ProgramLogin before any other
         /// call, because both store the state that reconnection replays.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out object p_data_out, out String p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -59,8 +59,8 @@ namespace KNmGafilBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_host;
+        private String g_port;
         public Object AS_ApplyUpdates(string ProviderName, Object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
             object data_out;
@@ -319,7 +319,7 @@ namespace KNmGafilBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             int n;
             // If the channel fails again during this login, ProgramLogin returns 1 with the
             // failure's text, which is raised below.
@@ -333,14 +333,14 @@ namespace KNmGafilBD
 
         // Específico
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
             // The address values are kept for InicializaServer, which calls this again to build a
             // fresh channel. Calling this replaces the channel and then aborts the old one.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             IAppServerService old = com;
-            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerService>(host, port).Channel;
             if (old != null) ((IClientChannel)old).Abort();
 
         }

@@ -3,17 +3,17 @@ using System.ServiceModel;
 namespace ValreviaDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the application server: valueA is its host name, valueB
-    /// its port. NetTcpBinding carries the session that the contract requires.
+    /// Opens a channel of contract T to the application server at host and port. NetTcpBinding
+    /// carries the session that the contract requires.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             Channel = factory.CreateChannel();
         }
     }
