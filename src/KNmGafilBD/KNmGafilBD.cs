@@ -115,7 +115,7 @@ namespace KNmGafilBD
             object[] xParams;
             // A COM variant array arrives as object[] and is passed through as it is. Any single
             // value is wrapped, for example 5 becomes { 5 }.
-            if (Params is Object[] && !(Params is System.DBNull))
+            if (Params is Object[])
                 xParams = (Object[])Params;
             else
             {
@@ -320,11 +320,9 @@ namespace KNmGafilBD
         private void InicializaServer()
         {
             Set_Appserver(g_host, g_port);
-            int n;
             // If the channel fails again during this login, ProgramLogin returns 1 with the
             // failure's text, which is raised below.
-            n = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (n == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
 
@@ -518,8 +516,7 @@ namespace KNmGafilBD
             try
             {
                 object[] lpDataIN = (object[])pDataIN;
-                int li = com.GenerarRMT(lpDataIN);
-                return li;
+                return com.GenerarRMT(lpDataIN);
             }
             catch (FaultException error)
             {
